@@ -1,0 +1,8 @@
+using System.Windows;
+ 
+namespace LabelImge {
+public partial class App : Application{
+     
+}
+
+}
