@@ -135,7 +135,6 @@ namespace LabelImge.HelperTools
         static ImageData Setobjects(ImageData imageData, LabelImge.control.ImageInfo Info)
         {
             var temp = imageData;
-            int deep = 0;
             if (temp == null)
                 temp = new ImageData();
             if (temp.objects == null)
@@ -187,7 +186,6 @@ namespace LabelImge.HelperTools
                     }
 
                 }
-                temp.info.depth = deep;
             }
             return temp;
         }

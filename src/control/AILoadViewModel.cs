@@ -105,7 +105,7 @@ namespace LabelImge.control
         {
             Mat outputMat = Mat.Zeros(input.Size(), MatType.CV_8UC1);
             Mat comparisonResult = new Mat();
-            Cv2.Compare(input, targetValue, comparisonResult, CmpType.EQ);
+            Cv2.Compare(input, targetValue, comparisonResult, CmpTypes.EQ);
             outputMat.SetTo(Scalar.White, comparisonResult);
             return outputMat;
         }
@@ -269,7 +269,7 @@ namespace LabelImge.control
             if (bitmap != null)
             {
                 // 根据Bitmap的PixelFormat确定Mat的类型
-                int matType;
+                MatType matType;
                 switch (bitmap.PixelFormat)
                 {
                     case PixelFormat.Format24bppRgb:

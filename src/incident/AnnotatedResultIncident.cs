@@ -5,7 +5,7 @@ using LabelImge.Json;
 using LabelImge.view;
 using Newtonsoft.Json;
 using OpenCvSharp;
-using OpenCvSharp.CvDrawObj;
+using static OpenCvSharp.CvDrawObj;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -14,6 +14,7 @@ using System.Windows.Media;
 using YamlDotNet.Serialization;
 using YamlDotNet.Serialization.NamingConventions;
 using Color = System.Drawing.Color;
+using ImageInfo = LabelImge.control.ImageInfo;
 
 namespace LabelImge.incident
 {

@@ -1,7 +1,7 @@
 using LabelImge.control;
 using LabelImge.incident;
 using OpenCvSharp;
-using OpenCvSharp.CvDrawObj;
+using static OpenCvSharp.CvDrawObj;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;

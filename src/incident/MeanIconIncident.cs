@@ -6,7 +6,7 @@ using LabelImge.HelperTools;
 using LabelImge.Json;
 using LabelImge.view;
 using OpenCvSharp;
-using OpenCvSharp.CvDrawObj;
+using static OpenCvSharp.CvDrawObj;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
