@@ -81,10 +81,10 @@ namespace LabelImge.control
                             // starting at 1.
                             sw.WriteLine("  0: __background__");
                             // Spec问题，标签必须从1开始。
-                            for (int i = 0; i < MarkInfo[0].LabelName.Count; i++)
+                            // The names follow the label list, whose positions are the class ids of the label files.
+                            for (int i = 1; i < MarkInfo[0].JsonPara.Labels.Label.Count; i++)
                             {
-                                int tempIndex = i+1;
-                                sw.WriteLine("  " + tempIndex.ToString() + ": " + MarkInfo[0].LabelName[i]);
+                                sw.WriteLine("  " + i.ToString() + ": " + MarkInfo[0].JsonPara.Labels.Label[i].Name);
                             }
                         }
                         var labelCollection = MarkInfo[0].JsonPara.Labels;

@@ -248,10 +248,8 @@ namespace LabelImge.control
                     index++;
                 }
 
-                // Removes the tag from the list even when no polygon matched its ID.
-                TagInfoss.Remove(SelectedTagInfo);
-
-                RaisePropertyChanged(() => TagInfoss);
+                // The tags are rebuilt, so the remaining polygons are numbered by position again.
+                ChangeDraw();
                 AnnotatedResultExecuted?.Invoke(this, new ModelEventArgs("显示标签"));
 
             }
@@ -478,7 +476,7 @@ namespace LabelImge.control
 
         /// <summary>
         /// Replaces the tag collection with a new one, so the old tags' RequestDisp handlers stay
-        /// attached only to those old objects.
+        /// attached only to those old objects. Each polygon's ID becomes its position in cvDraws.
         /// </summary>
         public void ChangeDraw()
         {
@@ -487,6 +485,7 @@ namespace LabelImge.control
             foreach (var item in SeletedImageInfo.cvDraws)
             {
                 OpenCvSharp.CvDrawObj.CvDrawPolygon Poly = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                Poly.Changeid(i);
                 var color =ConvertDrawingColorToMediaColor(Poly.DrawColor);
                 System.Windows.Media.Brush labelBackground = new SolidColorBrush(color);
 
@@ -516,8 +515,8 @@ namespace LabelImge.control
             {
                 case "显示":
                     TagInfo Poly = sender as TagInfo;
-                    // Uses the polygon ID as an index into cvDraws, so it is correct only while
-                    // IDs match list positions; after a deletion they can differ.
+                    // Uses the polygon ID as an index into cvDraws; ChangeDraw keeps IDs equal to
+                    // list positions.
                     OpenCvSharp.CvDrawObj.CvDrawPolygon item1= SeletedImageInfo.cvDraws[Poly.cvPolygonsIndex] as OpenCvSharp.CvDrawObj.CvDrawPolygon;
                     item1.Set_disp(Poly.IsSelected);
                     var message = functionalAnnotatedResultCategory.显示标签.ToString();

@@ -77,7 +77,8 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-
+                var message = functionalMenuCategory.读取工程.ToString();
+                MenuExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
         }
@@ -86,7 +87,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-
+                Application.Current.Shutdown();
 
             });
         }
@@ -164,7 +165,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-             
+                AI_Window.aI_WindowsViewMode.TrainAI.Execute(null);
 
             });
         }

@@ -16,7 +16,7 @@ namespace LabelImge.control
         private Brush labelBackground;
         private string description;
         /// <summary>
-        /// ID of the matching polygon, not necessarily its position in cvDraws.
+        /// ID of the matching polygon, which is its position in cvDraws.
         /// </summary>
         public int cvPolygonsIndex { get; set; }
         private bool setClass = false;

@@ -77,6 +77,7 @@ namespace LabelImge.incident
                             // clicks even if something still holds it.
                             cvDrawPolygon.EndBuildingPoints();
                             mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws.Remove(cvDrawPolygon);//把取消的舍弃
+                            mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.LabelName.RemoveAt(selectIndex);
                             mainWindow.AnnotatedResult.ViewModel.ChangeDraw();
                             cvControl.Replace(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws);
                         }

@@ -60,6 +60,7 @@ namespace LabelImge.incident
                     List<AiPoint> points = mainWindow.Means.MenuViewModel.Run(annotatedR.SeletedImageInfo.ImagePath);
                     AItoPoint(annotatedR.SeletedImageInfo, points);
                     annotatedR.ChangeDraw();
+                    cvControl.Replace(annotatedR.SeletedImageInfo.cvDraws);
                     e.Handled = true;
                     break;
 
@@ -71,6 +72,7 @@ namespace LabelImge.incident
                             CvDrawPolygon cvDrawPolygon = mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws[selectIndex] as CvDrawPolygon;
                             cvDrawPolygon.EndBuildingPoints();
                             mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws.Remove(cvDrawPolygon);//把取消的舍弃
+                            mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.LabelName.RemoveAt(selectIndex);
                             mainWindow.AnnotatedResult.ViewModel.ChangeDraw();
                             cvControl.Replace(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws);
                         }

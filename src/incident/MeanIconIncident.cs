@@ -52,6 +52,12 @@ namespace LabelImge.incident
                     break;
 
                 case "回退":
+                    // Like key W: drops the last point of the polygon being built.
+                    if (mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo != null && IsDraw(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws, out selectIndex))
+                    {
+                        (mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws[selectIndex] as CvDrawPolygon).ReturnBackPoint();
+                        cvControl.Invalidate();
+                    }
                     break;
 
                 case "标注完成":
@@ -66,6 +72,7 @@ namespace LabelImge.incident
                             if (cvDrawPolygon.cvPoints.Count <= 2)
                             {
                                 mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws.Remove(cvDrawPolygon);//舍弃少于三个点的多边形
+                                mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.LabelName.RemoveAt(selectIndex);
                                 cvDrawPolygon.Verify += CvDrawPolygon_Verify;//绑定验证和事件
                             }
                             mainWindow.AnnotatedResult.ViewModel.ChangeDraw();
@@ -83,6 +90,7 @@ namespace LabelImge.incident
                             CvDrawPolygon cvDrawPolygon = mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws[selectIndex] as CvDrawPolygon;
                             cvDrawPolygon.EndBuildingPoints();
                             mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws.Remove(cvDrawPolygon);//把取消的舍弃
+                            mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.LabelName.RemoveAt(selectIndex);
                             mainWindow.AnnotatedResult.ViewModel.ChangeDraw();
                             cvControl.Replace(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws);
                         }
@@ -100,6 +108,14 @@ namespace LabelImge.incident
 
                 case "保存":
                     AnnotatedResultIncident.SaveTag(mainWindow.AnnotatedResult.ViewModel, mainWindow.ClassID.ClassIDViewModel);
+                    break;
+
+                case "放大":
+                    cvControl.Zoom(1.25f);
+                    break;
+
+                case "缩小":
+                    cvControl.Zoom(0.8f);
                     break;
 
                 case "适应窗口":

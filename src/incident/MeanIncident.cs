@@ -211,6 +211,7 @@ namespace LabelImge.incident
                                 Application.Current.Dispatcher.Invoke(() => {
                                     Loading.Close(loading);
                                     mainWindow.AnnotatedResult.ViewModel.ChangeDraw();
+                                    cvControl.Replace(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws);
                                 });
 
                             }
@@ -234,6 +235,16 @@ namespace LabelImge.incident
                             var SelectedPath = vistaFolderBrowserDialog.SelectedPath;
                             // Cancelling the dialog creates no project.
                             AI_WindowsViewMode.CreateAiProject(SelectedPath);
+                        }
+                    }
+                    break;
+                case "读取工程":
+                    {
+                        // An existing project becomes the one that 训练 writes into; nothing is created.
+                        VistaFolderBrowserDialog vistaFolderBrowserDialog = new VistaFolderBrowserDialog();
+                        if (vistaFolderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        {
+                            AI_WindowsViewMode.markPath = vistaFolderBrowserDialog.SelectedPath;
                         }
                     }
                     break;
