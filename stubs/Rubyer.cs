@@ -14,7 +14,7 @@ namespace Rubyer
     {
         public static MessageBoxResult ConfirmGlobal(string message, string title, MessageBoxButton button = MessageBoxButton.OK, MessageBoxType type = MessageBoxType.Info)
         {
-            return MessageBox.Show(message, title, button, MessageBoxImage.Information);
+            return MessageBox.Show(message, title, button, type == MessageBoxType.Success ? MessageBoxImage.Information : MessageBoxImage.None);
         }
     }
 

@@ -9,9 +9,8 @@ namespace LabelImge.Tests
     /// <summary>
     /// The model list is read from ./model, so these tests run in a folder of their own.
     /// </summary>
-    public class AiTests : IDisposable
+    public class AiTests : TempFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "labelimge-" + Guid.NewGuid().ToString("N"));
         private readonly string startFolder = Directory.GetCurrentDirectory();
 
         public AiTests()
@@ -21,10 +20,10 @@ namespace LabelImge.Tests
             File.WriteAllText(Path.Combine(folder, "model", "seg.engine"), "");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Directory.SetCurrentDirectory(startFolder);
-            Directory.Delete(folder, true);
+            base.Dispose();
         }
 
         [Fact]

@@ -8,20 +8,8 @@ using Xunit;
 
 namespace LabelImge.Tests
 {
-    public class ConversionTests : IDisposable
+    public class ConversionTests : TempFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "labelimge-" + Guid.NewGuid().ToString("N"));
-
-        public ConversionTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private static List<double> Point(double x, double y) => new List<double> { x, y };
 
         /// <summary>

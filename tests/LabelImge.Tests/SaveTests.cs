@@ -9,20 +9,8 @@ using Xunit;
 
 namespace LabelImge.Tests
 {
-    public class SaveTests : IDisposable
+    public class SaveTests : TempFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "labelimge-" + Guid.NewGuid().ToString("N"));
-
-        public SaveTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private control.ImageInfo DrawnImage()
         {
             string path = Path.Combine(folder, "img.png");
