@@ -128,8 +128,10 @@ namespace LabelImge.incident
                         classes.SelectClass = false;
                     }
                 }
-                // The dialog is modal, so this call returns only after it is closed.
+                // The dialog is modal, so this call returns only after it is closed; bulk mode
+                // ends with it, confirmed or not.
                 annotatedResult.changeClassWindow.ShowDialog();
+                annotatedResult.ViewModel.AllConverterClass = false;
             }
         }
 
@@ -197,6 +199,10 @@ namespace LabelImge.incident
                         }
                         itemMain.LabelName[i] = item.ClassName;
                     }
+                    // An image with a record is redrawn from it when shown, so the record is
+                    // rebuilt from its drawings as 保存 builds it.
+                    if (itemMain.JsonPara.imageData != null)
+                        itemMain.JsonPara.imageData = Tools.SetJson(new ImageData(), itemMain);
                 }
                 // Selecting the first image refreshes the visible list after the bulk change; with
                 // no images, the selection is left as it is.

@@ -202,6 +202,10 @@ namespace LabelImge.incident
                                     // first image.
                                     var Points=mainWindow.Means.MenuViewModel.Run(image1.ImagePath);
                                     KeyDownIncident.AItoPoint(image1,Points);
+                                    // An image with a record is redrawn from it when shown, so the
+                                    // record is rebuilt from its drawings as 保存 builds it.
+                                    if (image1.JsonPara.imageData != null)
+                                        image1.JsonPara.imageData = Tools.SetJson(new ImageData(), image1);
                                     Application.Current.Dispatcher.Invoke(() => {
                                         Loading.UpdateMessage(loading, "智能标注中....." + runindex + "/" + cout);
                                     });
