@@ -75,8 +75,8 @@ namespace LabelImge.HelperTools
             {
                 // The file is read in full just for its width; the height and depth setters read
                 // it again.
-                var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged);
-                width = image.Width;
+                using (var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged))
+                    width = image.Width;
             }
             temp.info.width = width;
             return temp;
@@ -92,8 +92,8 @@ namespace LabelImge.HelperTools
 
             if (Info != null)
             {
-                var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged);
-                height = image.Height;
+                using (var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged))
+                    height = image.Height;
             }
             temp.info.height = height;
             return temp;
@@ -109,9 +109,10 @@ namespace LabelImge.HelperTools
 
             if (Info != null)
             {
-                var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged);
-                // Depth is bytes per pixel, step over width; a 3-channel 8-bit image gives 3.
-                deep = (int)(image.Step()) / image.Width;
+                // Depth is bytes per pixel, step over width; a 3-channel 8-bit image gives 3, and
+                // a file that can't be read gives 0, as its width and height do.
+                using (var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged))
+                    deep = image.Empty() ? 0 : (int)(image.Step()) / image.Width;
             }
             temp.info.depth = deep;
             return temp;

@@ -107,12 +107,14 @@ namespace LabelImge.control
             Mat comparisonResult = new Mat();
             Cv2.Compare(input, targetValue, comparisonResult, CmpTypes.EQ);
             outputMat.SetTo(Scalar.White, comparisonResult);
+            comparisonResult.Dispose();
             return outputMat;
         }
 
         /// <summary>
-        /// Returns an empty list when no model is loaded (DeviceStatic is false). Otherwise returns
-        /// one polygon for each outer contour of each class value from 1 to 10.
+        /// Returns an empty list when no model is loaded (DeviceStatic is false) or the image can't
+        /// be decoded. Otherwise returns one polygon for each outer contour of each class value
+        /// from 1 to 10.
         /// </summary>
         public  List<AiPoint> Run(string MatPath)
         {
@@ -122,6 +124,9 @@ namespace LabelImge.control
             {
                 string aIInfor = "";
                 var mat = Cv2.ImRead(MatPath, ImreadModes.Grayscale);
+                // A file that can't be decoded has nothing to label.
+                if (mat.Empty())
+                    return aiPoints;
                 var bitmap = MatToBitmap(mat);
                 // Inference runs on an 8-bit grayscale bitmap, since the image is read as
                 // grayscale and MatToBitmap turns one channel into Format8bppIndexed. Both 0.5
@@ -175,7 +180,14 @@ namespace LabelImge.control
                         aiPoints.Add(aiPoint1);
 
                     }
+                    grayMat.Dispose();
+                    drawing.Dispose();
                 }
+                // The points are copied out, so the images of this run are released.
+                mat.Dispose();
+                bitmap.Dispose();
+                aiBitmap?.Dispose();
+                aiMat.Dispose();
                
               
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows;
 using YamlDotNet.Serialization.NamingConventions;
 using YamlDotNet.Serialization;
@@ -132,7 +133,9 @@ namespace LabelImge.control
                     // The spaces before "=" in imgsz and batch are passed to the command exactly
                     // as written.
                     string command = drivePath + " && cd \"" + markPath + "\" && activate yolo && yolo segment train data=config.yaml model=yolov8n-seg.pt epochs=" + TrainEpochs.ToString() + " imgsz =" + ImageSize.ToString() + " batch =" + TrainBatch.ToString();
-                    ExecuteCommand(command);
+                    // The console runs on a worker thread, so the window stays usable while it trains
+                    // and until a key closes the console.
+                    Task.Run(() => ExecuteCommand(command));
                 }
 
 
@@ -247,7 +250,8 @@ namespace LabelImge.control
             process.WaitForExit();
 
             // 检查执行是否成功
-            return process.ExitCode == 0;
+            using (process)
+                return process.ExitCode == 0;
         }
 
         public static void ExecuteCommand2(string command)
@@ -272,7 +276,7 @@ namespace LabelImge.control
                 aIInfor.Add(line);
             }
             process.WaitForExit();
-
+            process.Dispose();
         }
         public AI_WindowsViewMode()
         {

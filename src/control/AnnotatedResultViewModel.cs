@@ -276,10 +276,9 @@ namespace LabelImge.control
                 // then becomes 4; at 4 the user is told this is the last one.
                 if (index <= ImageInfos.Count - 2)
                 {
-                    index++;
                     // Setting SeletedImageInfo reloads the image and rebuilds the tags, and it
-                    // also resets index from ImageInfo.Index.
-                    SeletedImageInfo = ImageInfos[index];
+                    // sets index from ImageInfo.Index only when the image could be read.
+                    SeletedImageInfo = ImageInfos[index + 1];
                     ImageProgress = (index + 1).ToString() + @"/" + ImageInfos.Count.ToString();
                     SetArry=false;
                 }
@@ -297,8 +296,7 @@ namespace LabelImge.control
                 AnnotatedResultExecuted?.Invoke(this, new ModelEventArgs("保存标签"));
                 if (index >=1)
                 {
-                    index--;
-                    SeletedImageInfo = ImageInfos[index];
+                    SeletedImageInfo = ImageInfos[index - 1];
                     ImageProgress = (index + 1).ToString() + @"/" + ImageInfos.Count.ToString();
                     SetArry = false;
                 }
@@ -411,31 +409,31 @@ namespace LabelImge.control
                     seletedImageInfo = value;
                     return;
                 }
-                seletedImageInfo = value;
-                index = seletedImageInfo.Index;
-                // ImageInfos must already be set, because the progress text reads its Count.
-                // Example: Index 2 of 10 shows "3/10".
-                ImageProgress = (seletedImageInfo.Index + 1).ToString() + @"/" + ImageInfos.Count.ToString();
-               
                 if (File.Exists(value.ImagePath))
                 {
+                    seletedImageInfo = value;
+                    index = seletedImageInfo.Index;
+                    // ImageInfos must already be set, because the progress text reads its Count.
+                    // Example: Index 2 of 10 shows "3/10".
+                    ImageProgress = (seletedImageInfo.Index + 1).ToString() + @"/" + ImageInfos.Count.ToString();
+                    // The previous image is released; the canvas gets the new one below.
+                    image?.Dispose();
                     // Unchanged keeps the channel count and bit depth of the file.
                     image = Cv2.ImRead(value.ImagePath, ImreadModes.Unchanged);
                     ImageWidth = image.Width;
                     ImageHeight = image.Height;
-                    // Bytes per row divided by width gives bytes per pixel. This equals the
-                    // channel count only for 8-bit images; a 16-bit RGB row of width 100 gives 600
-                    // / 100 = 6.
-                    ImageChannel = (int)(image.Step() / image.Width);
+                    // A file that can't be decoded gives an empty image with one channel.
+                    ImageChannel = image.Channels();
 
                     ShowImage(image);
                     ChangeImage();
                 }
                 else
                 {
-                    // A missing file throws here, after the selection and progress have already
-                    // changed, so the previous image stays on screen.
-                    throw new Exception("读取图片失败，图片路径不存在:" + value.ImagePath);
+                    // A missing file is reported and changes nothing, so the previous image stays
+                    // selected and on screen.
+                    LogModule.Log.Error("读取图片失败，图片路径不存在:" + value.ImagePath, true);
+                    return;
                 }
 
                 RaisePropertyChanged(() => SeletedImageInfo);

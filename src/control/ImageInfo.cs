@@ -82,10 +82,10 @@ namespace LabelImge.control
             }
             else
             {
-                if (cvDraws.Count==(index+1))
+                if (index >= 0 && index < cvDraws.Count)
                 {
                     OpenCvSharp.CvDrawObj.CvDrawPolygon poly1 = cvDraws[index] as OpenCvSharp.CvDrawObj.CvDrawPolygon;
-                    poly1.Set_disp(_disp);
+                    poly1?.Set_disp(_disp);
                 }
             }
             return cvDraws;

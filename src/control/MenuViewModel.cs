@@ -53,12 +53,13 @@ namespace LabelImge.control
                 var message = functionalMenuCategory.设置.ToString();
                 MenuExecuted?.Invoke(this, new ModelEventArgs(message));
                 SetWindow.DataContext = setWindowsViewModel;
-                // A new handler is added on every open and never removed, so handlers from
-                // earlier, already-closed windows stay on the shared view model.
-                setWindowsViewModel.RequestClose += (s, e) => SetWindow.Close(); // 订阅RequestClose事件
+                // The handler is removed when the window has closed, so only this window reacts.
+                EventHandler close = (s, e) => SetWindow.Close();
+                setWindowsViewModel.RequestClose += close; // 订阅RequestClose事件
                 SetWindow.Topmost = true;
                 // ShowDialog blocks until the window closes.
                 SetWindow.ShowDialog();
+                setWindowsViewModel.RequestClose -= close;
 
             });
         }

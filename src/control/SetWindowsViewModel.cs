@@ -62,16 +62,16 @@ namespace LabelImge.control
             });
         }
         /// <summary>
-        /// The new class takes Count as both Id and name suffix, e.g. with three entries it becomes
-        /// "Class3" with Id 3. After a deletion, Ids can repeat, and deletion then removes the last
-        /// match.
+        /// The new class takes one more than the highest Id as both Id and name suffix, e.g. with
+        /// Ids 0, 1 and 2 it becomes "Class3" with Id 3, so neither repeats after a deletion.
         /// </summary>
         public RelayCommand AddClass {
             get => new RelayCommand(() => {
+                int id = Categories.Select(c => c.Id + 1).DefaultIfEmpty(0).Max();
                 Categories.Add(new CategoryViewModel() {
                     Background = System.Windows.Media.Brushes.Green,
-                    TagName = "Class" + Categories.Count().ToString(),
-                    Id = Categories.Count()
+                    TagName = "Class" + id.ToString(),
+                    Id = id
 
                 });
             });
@@ -176,8 +176,8 @@ namespace LabelImge.control
         private void HandleRequestDelete(object sender, EventArgs e) {
             
             if (sender is CategoryViewModel viewModel) {
-                // Scans from the end and removes only the first match by Id, so with duplicate Ids
-                // the last such entry goes, not necessarily the sender.
+                // Scans from the end and removes the entry with the sender's Id; Ids don't repeat,
+                // so that is the sender.
                 for (int i = Categories.Count - 1; i >= 0; i--) {
                     if (viewModel.Id == Categories[i].Id) {
                         Categories.RemoveAt(i);

@@ -55,12 +55,15 @@ namespace LabelImge.incident
                     break;
 
                 case Key.Q:
-                    // Runs the model on the current image path; this needs a selected image and
-                    // JsonPara.Labels to exist.
-                    List<AiPoint> points = mainWindow.Means.MenuViewModel.Run(annotatedR.SeletedImageInfo.ImagePath);
-                    AItoPoint(annotatedR.SeletedImageInfo, points);
-                    annotatedR.ChangeDraw();
-                    cvControl.Replace(annotatedR.SeletedImageInfo.cvDraws);
+                    // Runs the model on the current image path; without a selected image it does
+                    // nothing. This needs JsonPara.Labels to exist.
+                    if (annotatedR.SeletedImageInfo != null)
+                    {
+                        List<AiPoint> points = mainWindow.Means.MenuViewModel.Run(annotatedR.SeletedImageInfo.ImagePath);
+                        AItoPoint(annotatedR.SeletedImageInfo, points);
+                        annotatedR.ChangeDraw();
+                        cvControl.Replace(annotatedR.SeletedImageInfo.cvDraws);
+                    }
                     e.Handled = true;
                     break;
 

@@ -130,9 +130,8 @@ namespace LabelImge.incident
                                 annotatedResult.image = Cv2.ImRead(annotatedResult.ImageInfos[0].ImagePath, ImreadModes.Unchanged);
                                 annotatedResult.ImageWidth = annotatedResult.image.Width;
                                 annotatedResult.ImageHeight = annotatedResult.image.Height;
-                                // Step divided by width gives bytes per pixel; for an 8-bit image
-                                // 640 wide with step 1920 this is 3.
-                                annotatedResult.ImageChannel = (int)(annotatedResult.image.Step()) / annotatedResult.image.Width;
+                                // A file that can't be decoded gives an empty image with one channel.
+                                annotatedResult.ImageChannel = annotatedResult.image.Channels();
                                 annotatedResult.SeletedImageInfo = annotatedResult.ImageInfos[0];
                                 annotatedResult.ShowImage(annotatedResult.image);
                                 // Progress text starts at 1/N, e.g. 1/25 for 25 images.
@@ -219,12 +218,13 @@ namespace LabelImge.incident
                                 });
 
                             }
-                            catch
+                            catch (Exception err)
                             {
-                                // Any exception stops the remaining images and only closes the
-                                // loading window; no redraw follows.
+                                // Any exception stops the remaining images, closes the loading
+                                // window and is shown; no redraw follows.
                                 Application.Current.Dispatcher.Invoke(() => {
                                     Loading.Close(loading);
+                                    LogModule.Log.Error(err.ToString(), true);
                                 });
                             }
 

@@ -66,6 +66,9 @@ namespace LabelImge.Tests
             Assert.Equal(2, polygons.Count);
             Assert.All(polygons, p => Assert.Equal(1, p.Index));
             Assert.All(polygons, p => Assert.Equal(4, p.CvPoints.Count));
+
+            File.WriteAllText(path, "not an image");
+            Assert.Empty(ai.Run(path));
         }
 
         [Fact]

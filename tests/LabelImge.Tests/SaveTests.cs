@@ -52,5 +52,32 @@ namespace LabelImge.Tests
             Assert.Equal("old", Assert.Single(data.objects).category);
             Assert.Equal(3, data.info.depth);
         }
+
+        [Fact]
+        public void SaveOfAnImageThatCannotBeReadGivesZeroSize()
+        {
+            control.ImageInfo image = DrawnImage();
+            File.WriteAllText(image.ImagePath, "not an image");
+
+            ImageData data = Tools.SetJson(new ImageData(), image);
+
+            Assert.Equal((0, 0, 0), (data.info.width, data.info.height, data.info.depth));
+            Assert.Equal(2, data.objects.Count);
+        }
+
+        private class OtherShape : CvDrawObj { }
+
+        [Fact]
+        public void HidingOneOutlineByIndexLeavesTheOthers()
+        {
+            control.ImageInfo image = DrawnImage();
+            image.cvDraws.Add(new OtherShape());
+
+            image.Set_Disp(false, 0);
+            image.Set_Disp(false, 2);
+
+            Assert.False(((CvDrawObj.CvDrawPolygon)image.cvDraws[0]).IsDisp);
+            Assert.True(((CvDrawObj.CvDrawPolygon)image.cvDraws[1]).IsDisp);
+        }
     }
 }
