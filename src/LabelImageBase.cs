@@ -108,7 +108,7 @@ namespace LabelImge
         public static void RefreshClass(ObservableCollection<ClassIDViewModel.ClassIDItem> items, AnnotatedResultViewModel annotatedResultViewModel,Json.LabelCollection labels)
         {
             // Ensures the selected image is processed only once, on the first loop pass.
-            bool flag = true;
+            bool firstPass = true;
             if (annotatedResultViewModel.ImageInfos == null)
                 return;
             foreach (control.ImageInfo imageInfo in annotatedResultViewModel.ImageInfos)
@@ -132,7 +132,7 @@ namespace LabelImge
                 }
                 // The selected image is handled first and redrawn through ChangeDraw so the
                 // visible canvas updates.
-                if (flag && annotatedResultViewModel.SeletedImageInfo != null)
+                if (firstPass && annotatedResultViewModel.SeletedImageInfo != null)
                 {
                    
                     for (int i = 0; i < annotatedResultViewModel.SeletedImageInfo.LabelName.Count; i++)
@@ -147,14 +147,14 @@ namespace LabelImge
                         }
                         else
                         {
-                            CvDrawObj.CvDrawPolygon cvDrawPolygon1 = annotatedResultViewModel.SeletedImageInfo.cvDraws[i] as CvDrawObj.CvDrawPolygon;
+                            CvDrawObj.CvDrawPolygon cvDrawPolygon = annotatedResultViewModel.SeletedImageInfo.cvDraws[i] as CvDrawObj.CvDrawPolygon;
                             // If the name has no colour, TryGetValue leaves default(Color), which
                             // is transparent black.
-                            dictionary.TryGetValue(annotatedResultViewModel.SeletedImageInfo.LabelName[i], out System.Drawing.Color color1);
-                            cvDrawPolygon1.ChangeColor(color1);
+                            dictionary.TryGetValue(annotatedResultViewModel.SeletedImageInfo.LabelName[i], out System.Drawing.Color color);
+                            cvDrawPolygon.ChangeColor(color);
                         }
                     }
-                    flag = false;
+                    firstPass = false;
                     annotatedResultViewModel.ChangeDraw(); 
                 }
                 for (int i = 0; i < imageInfo.LabelName.Count; i++)
@@ -167,9 +167,9 @@ namespace LabelImge
                     }
                     else
                     {
-                        CvDrawObj.CvDrawPolygon cvDrawPolygon1 = imageInfo.cvDraws[i] as CvDrawObj.CvDrawPolygon;
-                        dictionary.TryGetValue(imageInfo.LabelName[i], out System.Drawing.Color color1);
-                        cvDrawPolygon1.ChangeColor(color1);
+                        CvDrawObj.CvDrawPolygon cvDrawPolygon = imageInfo.cvDraws[i] as CvDrawObj.CvDrawPolygon;
+                        dictionary.TryGetValue(imageInfo.LabelName[i], out System.Drawing.Color color);
+                        cvDrawPolygon.ChangeColor(color);
                     }
                 }
             }

@@ -39,13 +39,12 @@ namespace LabelImge.incident
                     cvControl.DispImage(e.image);
                     break;
                 case "切换图片":
-                    // JsonToDray needs SeletedImageInfo and its JsonPara.Labels to be non-null,
+                    // JsonToDraw needs SeletedImageInfo and its JsonPara.Labels to be non-null,
                     // because it reads them before any check.
-                    ImageInfo Select = annotatedR.SeletedImageInfo;
-                    JsonToDray(ref Select);
+                    JsonToDraw(annotatedR.SeletedImageInfo);
                     // The canvas is refilled only after the polygon list has been rebuilt from the
                     // stored JSON, so it never shows the previous image's shapes.
-                    cvControl.Replace(Select.cvDraws);
+                    cvControl.Replace(annotatedR.SeletedImageInfo.cvDraws);
                     break;
                 case "显示标签":
                     cvControl.Replace(annotatedR.SeletedImageInfo.cvDraws);
@@ -105,7 +104,7 @@ namespace LabelImge.incident
                 annotatedResult.changeClassWindow.changeClassWindowViewModel.makeSure += annotatedResult.ChangeClassWindowViewModel_makeSure;
                 // The clicked tag is kept on the owner because the dialog callback has no other
                 // way to reach it.
-                annotatedResult.temp = tagInfo;
+                annotatedResult.editedTag = tagInfo;
                 // The dialog gets copies of the categories, so ticking a class in it never changes
                 // the main class list.
                 annotatedResult.changeClassWindow.changeClassWindowViewModel.CategoriesChange = new System.Collections.ObjectModel.ObservableCollection<Item>();
@@ -167,7 +166,7 @@ namespace LabelImge.incident
                         tag.Description = item.ClassName;
                         // cvPolygonsIndex must be a valid position in cvDraws and LabelName, and
                         // both lists must stay in the same order.
-                        CvDrawPolygon cp = annotatedResultViewModel.SeletedImageInfo.cvDraws[tag.cvPolygonsIndex] as CvDrawPolygon;
+                        CvDrawPolygon cvDrawPolygon = annotatedResultViewModel.SeletedImageInfo.cvDraws[tag.cvPolygonsIndex] as CvDrawPolygon;
                         annotatedResultViewModel.SeletedImageInfo.LabelName[tag.cvPolygonsIndex] = tag.Description;
                         // Only solid brushes carry a single colour; any other brush leaves the
                         // polygon's drawn colour unchanged while its name is still updated.
@@ -176,7 +175,7 @@ namespace LabelImge.incident
                         {
                             System.Windows.Media.Color color = solidColorBrush.Color;
                             Color drawingColor = Color.FromArgb(color.A, color.R, color.G, color.B);
-                            cp.ChangeColor(drawingColor);
+                            cvDrawPolygon.ChangeColor(drawingColor);
                         }
                     }
                 }
@@ -185,24 +184,24 @@ namespace LabelImge.incident
             {
                 // Bulk mode relabels every polygon on every loaded image to the one chosen class,
                 // on top of the colour change.
-                foreach (var itemMain in annotatedResultViewModel.ImageInfos)
+                foreach (var imageInfo in annotatedResultViewModel.ImageInfos)
                 {
-                    for (int i = 0; i < itemMain.cvDraws.Count; i++)
+                    for (int i = 0; i < imageInfo.cvDraws.Count; i++)
                     {
-                        CvDrawPolygon cp = itemMain.cvDraws[i] as CvDrawPolygon;
+                        CvDrawPolygon cvDrawPolygon = imageInfo.cvDraws[i] as CvDrawPolygon;
                         SolidColorBrush solidColorBrush = item.Foreground as SolidColorBrush;
                         if (solidColorBrush != null)
                         {
                             System.Windows.Media.Color color = solidColorBrush.Color;
                             Color drawingColor = Color.FromArgb(color.A, color.R, color.G, color.B);
-                            cp.ChangeColor(drawingColor);
+                            cvDrawPolygon.ChangeColor(drawingColor);
                         }
-                        itemMain.LabelName[i] = item.ClassName;
+                        imageInfo.LabelName[i] = item.ClassName;
                     }
                     // An image with a record is redrawn from it when shown, so the record is
                     // rebuilt from its drawings as 保存 builds it.
-                    if (itemMain.JsonPara.imageData != null)
-                        itemMain.JsonPara.imageData = Tools.SetJson(new ImageData(), itemMain);
+                    if (imageInfo.JsonPara.imageData != null)
+                        imageInfo.JsonPara.imageData = Tools.SetJson(new ImageData(), imageInfo);
                 }
                 // Selecting the first image refreshes the visible list after the bulk change; with
                 // no images, the selection is left as it is.
@@ -217,14 +216,14 @@ namespace LabelImge.incident
                 tagInfo.Description = item.ClassName;
                 // The tag is selected again so the list shows the edited entry.
                 annotatedResultViewModel.SelectedTagInfo = tagInfo;
-                CvDrawPolygon cp = annotatedResultViewModel.SeletedImageInfo.cvDraws[tagInfo.cvPolygonsIndex] as CvDrawPolygon;
+                CvDrawPolygon cvDrawPolygon = annotatedResultViewModel.SeletedImageInfo.cvDraws[tagInfo.cvPolygonsIndex] as CvDrawPolygon;
                 annotatedResultViewModel.SeletedImageInfo.LabelName[tagInfo.cvPolygonsIndex] = tagInfo.Description;
                 SolidColorBrush solidColorBrush = tagInfo.LabelBackground as SolidColorBrush;
                 if (solidColorBrush != null)
                 {
                     System.Windows.Media.Color color = solidColorBrush.Color;
                     Color drawingColor = Color.FromArgb(color.A, color.R, color.G, color.B);
-                    cp.ChangeColor(drawingColor);
+                    cvDrawPolygon.ChangeColor(drawingColor);
                 }
             }
         }
@@ -252,18 +251,18 @@ namespace LabelImge.incident
                 var serializer = new SerializerBuilder().WithNamingConvention(CamelCaseNamingConvention.Instance).Build();
                 // isat.yaml is shared by the whole folder and is overwritten with the full class
                 // list on every save.
-                string path1 = Path.Combine(imageData.info.folder, "isat.yaml");
-                LabelCollection temp2 = new LabelCollection();
-                temp2.Label = new List<Label>();
+                string yamlPath = Path.Combine(imageData.info.folder, "isat.yaml");
+                LabelCollection labelCollection = new LabelCollection();
+                labelCollection.Label = new List<Label>();
                 foreach (var classes in classIDViewModel.Categories)
                 {
-                    // The colour is stored as the brush's ToString text, which JsonToDray later
+                    // The colour is stored as the brush's ToString text, which JsonToDraw later
                     // reads back through label.Color.
-                    temp2.Label.Add(new Label() { ColorString = classes.Foreground.ToString(), Name = classes.ClassName });
+                    labelCollection.Label.Add(new Label() { ColorString = classes.Foreground.ToString(), Name = classes.ClassName });
                 }
                 //yaml序列化
-                var yaml = serializer.Serialize(temp2);
-                File.WriteAllText(path1, yaml);
+                var yaml = serializer.Serialize(labelCollection);
+                File.WriteAllText(yamlPath, yaml);
 
                 //生成json文件
                 string json = JsonConvert.SerializeObject(imageData, Formatting.Indented);
@@ -276,24 +275,24 @@ namespace LabelImge.incident
                 // The in-memory copy is updated only after both files are written, so a failed
                 // write leaves it unchanged.
                 annotatedResultViewModel.SeletedImageInfo.JsonPara.imageData = imageData;
-                annotatedResultViewModel.SeletedImageInfo.JsonPara.Labels = temp2;
+                annotatedResultViewModel.SeletedImageInfo.JsonPara.Labels = labelCollection;
             }
         }
 
         /// <summary>
         /// 转换Json成绘图
         /// </summary>
-        /// <param name="Select"></param>
-        private static void JsonToDray(ref ImageInfo Select)
+        /// <param name="imageInfo"></param>
+        private static void JsonToDraw(ImageInfo imageInfo)
         {
             // Maps each class name to its drawing colour; Add throws if the YAML lists the same
             // name twice.
             Dictionary<string, Color> categoryColors = new Dictionary<string, Color>();
-            List<Label> Labels = Select.JsonPara.Labels.Label;
+            List<Label> labels = imageInfo.JsonPara.Labels.Label;
             // The dictionary was just created, so this check always passes.
             if (categoryColors.Count == 0)
             {
-                foreach (var label in Labels)
+                foreach (var label in labels)
                 {
                     Color color = Color.FromArgb(label.Color.Color.A,
                                                    label.Color.Color.R,
@@ -305,12 +304,12 @@ namespace LabelImge.incident
             }
 
             // Without saved image data the current drawings are kept as they are.
-            if (Select.JsonPara.imageData != null)
+            if (imageInfo.JsonPara.imageData != null)
             {
-                List<ObjectInfo> objects = Select.JsonPara.imageData.objects;
+                List<ObjectInfo> objects = imageInfo.JsonPara.imageData.objects;
                 // Both lists are cleared together so that polygon i and LabelName[i] stay paired.
-                Select.cvDraws.Clear();
-                Select.LabelName.Clear();
+                imageInfo.cvDraws.Clear();
+                imageInfo.LabelName.Clear();
                 foreach (ObjectInfo objectInfo in objects)
                 {
                     List<CvPoint> cvPoints = new List<CvPoint>();
@@ -326,26 +325,26 @@ namespace LabelImge.incident
                         }
                     }
 
-                    CvDrawPolygon cdp = new CvDrawPolygon(cvPoints);
+                    CvDrawPolygon cvDrawPolygon = new CvDrawPolygon(cvPoints);
 
                     // A category missing from the class list is drawn black and renamed
                     // "__background__" in memory.
                     if (categoryColors.TryGetValue(objectInfo.category, out Color drawingColor))
                     {
-                        cdp.ChangeColor(drawingColor);
-                        Select.LabelName.Add(objectInfo.category);
+                        cvDrawPolygon.ChangeColor(drawingColor);
+                        imageInfo.LabelName.Add(objectInfo.category);
                     }
                     else
                     {
-                        cdp.ChangeColor(Color.Black);
-                        Select.LabelName.Add("__background__");
+                        cvDrawPolygon.ChangeColor(Color.Black);
+                        imageInfo.LabelName.Add("__background__");
                     }
 
                     // The id is the polygon's position in cvDraws, which the verify handler
                     // matches against cvPolygonsIndex.
-                    cdp.Changeid(Select.cvDraws.Count());
-                    cdp.Verify += MeanIconIncident.CvDrawPolygon_Verify;//绑定验证和事件
-                    Select.cvDraws.Add(cdp);
+                    cvDrawPolygon.Changeid(imageInfo.cvDraws.Count());
+                    cvDrawPolygon.Verify += MeanIconIncident.CvDrawPolygon_Verify;//绑定验证和事件
+                    imageInfo.cvDraws.Add(cvDrawPolygon);
                 }
             }
         }

@@ -112,27 +112,26 @@ namespace LabelImge.incident
         /// Appends model polygons to the image, labelling each one from its class index in the
         /// current label list.
         /// </summary>
-        public static void AItoPoint(ImageInfo ImageInfo, List<AiPoint> cvPoints)
+        public static void AItoPoint(ImageInfo imageInfo, List<AiPoint> aiPoints)
         {
-            ImageInfo Select = ImageInfo;
-            for (int i = 0; i < cvPoints.Count; i++)
+            for (int i = 0; i < aiPoints.Count; i++)
             {
-                CvDrawPolygon cvDrawPolygon = new CvDrawPolygon(cvPoints[i].CvPoints);
+                CvDrawPolygon cvDrawPolygon = new CvDrawPolygon(aiPoints[i].CvPoints);
                 int index = 0;
                 // Indexes at or beyond the label count fall back to 0; for example, with 3 labels,
                 // index 3 or 5 becomes 0 and index 2 stays 2. This needs at least one label.
-                if (!(Select.JsonPara.Labels.Label.Count < cvPoints[i].Index))
+                if (!(imageInfo.JsonPara.Labels.Label.Count < aiPoints[i].Index))
                 {
-                    index = cvPoints[i].Index;
+                    index = aiPoints[i].Index;
                 }
 
-                if (!(index < Select.JsonPara.Labels.Label.Count))
+                if (!(index < imageInfo.JsonPara.Labels.Label.Count))
                 {
                     index = 0;
                 }
 
-                System.Windows.Media.SolidColorBrush color = Select.JsonPara.Labels.Label[index].Color;
-                string labelName = Select.JsonPara.Labels.Label[index].Name;
+                System.Windows.Media.SolidColorBrush color = imageInfo.JsonPara.Labels.Label[index].Color;
+                string labelName = imageInfo.JsonPara.Labels.Label[index].Name;
                 System.Drawing.Color drawingColor = System.Drawing.Color.FromArgb(
                         color.Color.A,
                         color.Color.R,
@@ -142,13 +141,13 @@ namespace LabelImge.incident
                 cvDrawPolygon.ChangeColor(drawingColor);
                 // The label is added before the polygon so LabelName and cvDraws keep the same
                 // positions.
-                Select.LabelName.Add(labelName);
+                imageInfo.LabelName.Add(labelName);
 
                 // The id is the polygon's position in cvDraws, as it is for polygons loaded from
                 // JSON.
-                cvDrawPolygon.Changeid(Select.cvDraws.Count());
+                cvDrawPolygon.Changeid(imageInfo.cvDraws.Count());
                 cvDrawPolygon.Verify += MeanIconIncident.CvDrawPolygon_Verify;//绑定验证和事件
-                Select.cvDraws.Add(cvDrawPolygon);
+                imageInfo.cvDraws.Add(cvDrawPolygon);
             }
         }
 

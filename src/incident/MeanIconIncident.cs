@@ -23,8 +23,8 @@ using YamlDotNet.Serialization;
 namespace LabelImge.incident
 {
     /// <summary>
-    /// Handles toolbar messages and polygon events; temp holds the view model the polygon events
-    /// refer to.
+    /// Handles toolbar messages and polygon events; annotatedResultViewModel holds the view model
+    /// the polygon events refer to.
     /// </summary>
     public static class MeanIconIncident
     {
@@ -32,7 +32,7 @@ namespace LabelImge.incident
         /// Set only in DrawPolygon; CvDrawPolygon_Verify uses it, so a polygon event that fires
         /// before any drawing starts finds it null.
         /// </summary>
-        public static AnnotatedResultViewModel temp;
+        public static AnnotatedResultViewModel annotatedResultViewModel;
 
         public static void MeanIcon_Executed(ModelEventArgs e, MainWindow mainWindow, CvControl cvControl)
         {
@@ -131,12 +131,12 @@ namespace LabelImge.incident
 
         public static void DrawPolygon(MainWindow mainWindow, CvControl cvControl)
         {
-            temp = mainWindow.AnnotatedResult.ViewModel;
-            if (temp.image != null && temp.SeletedImageInfo != null)
+            annotatedResultViewModel = mainWindow.AnnotatedResult.ViewModel;
+            if (annotatedResultViewModel.image != null && annotatedResultViewModel.SeletedImageInfo != null)
             {
                 // Only one polygon can be built at a time; starting another while one is open is
                 // ignored.
-                if (IsDraw(temp.SeletedImageInfo.cvDraws, out int index)) return;//检查是否已经绘制过
+                if (IsDraw(annotatedResultViewModel.SeletedImageInfo.cvDraws, out int index)) return;//检查是否已经绘制过
                 foreach (var classes in mainWindow.ClassID.ClassIDViewModel.Categories)
                 {
                     if (classes.SelectClass)
@@ -145,16 +145,16 @@ namespace LabelImge.incident
                         {
                             Color drawingColor = ConvertMediaColorToDrawingColor(solidColorBrush.Color);
                             // Other polygons are hidden so clicks land on the new one.
-                            temp.SeletedImageInfo.Set_Disp(false, -1); //关闭所有显示
+                            annotatedResultViewModel.SeletedImageInfo.Set_Disp(false, -1); //关闭所有显示
                             // The name is added in step with the polygon to keep LabelName and
                             // cvDraws index-aligned.
-                            temp.SeletedImageInfo.LabelName.Add(classes.ClassName);
+                            annotatedResultViewModel.SeletedImageInfo.LabelName.Add(classes.ClassName);
                             // The new polygon's id is its index, because it goes at the end of
                             // cvDraws.
-                            temp.SeletedImageInfo.cvDraws.Add(new CvDrawPolygon(drawingColor, temp.SeletedImageInfo.cvDraws.Count));
-                            CvDrawPolygon cvDrawPolygon = temp.SeletedImageInfo.cvDraws[temp.SeletedImageInfo.cvDraws.Count - 1] as CvDrawPolygon;
+                            annotatedResultViewModel.SeletedImageInfo.cvDraws.Add(new CvDrawPolygon(drawingColor, annotatedResultViewModel.SeletedImageInfo.cvDraws.Count));
+                            CvDrawPolygon cvDrawPolygon = annotatedResultViewModel.SeletedImageInfo.cvDraws[annotatedResultViewModel.SeletedImageInfo.cvDraws.Count - 1] as CvDrawPolygon;
                             cvDrawPolygon.Verify += CvDrawPolygon_Verify;//绑定验证和事件
-                            cvControl.Replace(temp.SeletedImageInfo.cvDraws);//绘制到控制
+                            cvControl.Replace(annotatedResultViewModel.SeletedImageInfo.cvDraws);//绘制到控制
 
                             // Uses the first ticked class that has a solid brush; if there is
                             // none, nothing is drawn.
@@ -173,38 +173,38 @@ namespace LabelImge.incident
         {
             if (e.Message == "鼠标右键")
             {
-                temp.ChangeDraw();
-                temp.IsDisp = true;
-                temp.hide_Disp();
+                annotatedResultViewModel.ChangeDraw();
+                annotatedResultViewModel.IsDisp = true;
+                annotatedResultViewModel.hide_Disp();
             }
             else if (e.Message == "鼠标选中")
             {
-                foreach (var tagInfo in temp.TagInfoss)
+                foreach (var tagInfo in annotatedResultViewModel.TagInfoss)
                 {
                     if (tagInfo.cvPolygonsIndex == e.ID)
                     {
-                        temp.SelectedTagInfo = tagInfo;
+                        annotatedResultViewModel.SelectedTagInfo = tagInfo;
                         break;
                     }
                 }
             }
             else if (e.Message == "双击鼠标")
             {
-                foreach (var tagInfo in temp.TagInfoss)
+                foreach (var tagInfo in annotatedResultViewModel.TagInfoss)
                 {
                     if (tagInfo.cvPolygonsIndex == e.ID)
                     {
-                        temp.SelectedTagInfo = tagInfo;
+                        annotatedResultViewModel.SelectedTagInfo = tagInfo;
                         // Sends the double click on through the view model so it reaches
                         // MouseDoubleClick via the "双击标签" message.
-                        temp.SetEventHandler(tagInfo, "双击标签");
+                        annotatedResultViewModel.SetEventHandler(tagInfo, "双击标签");
                         break;
                     }
                 }
             }
             else if (e.Message == "标注取消")
             {
-                temp.Info(e.Message);
+                annotatedResultViewModel.Info(e.Message);
             }
         }
 

@@ -105,7 +105,7 @@ namespace LabelImge.incident
                                             // just opened, so JsonToText later writes label files
                                             // under this folder even if the JSON names another
                                             // one.
-                                            imageData.info.folder = annotatedResult.ImageFolder.ToString();
+                                            imageData.info.folder = annotatedResult.ImageFolder;
                                         }
                                         // Index is taken from the list count before adding, so it
                                         // runs 0, 1, 2 … over accepted images only; every image
@@ -185,28 +185,28 @@ namespace LabelImge.incident
                             try
                             {
                                 int runindex = 0;
-                                int cout = mainWindow.AnnotatedResult.ViewModel.ImageInfos.Count();
+                                int count = mainWindow.AnnotatedResult.ViewModel.ImageInfos.Count();
                                 // Invoke is synchronous, so loading is assigned before the loop
                                 // starts and the later updates and Close see it.
                                 Application.Current.Dispatcher.Invoke(() => {
-                                    loading = Loading.ShowLoading(mainWindow, null, "智能标注中....." + "1/" + cout);
+                                    loading = Loading.ShowLoading(mainWindow, null, "智能标注中....." + "1/" + count);
                                 });
 
-                                foreach (var image1 in mainWindow.AnnotatedResult.ViewModel.ImageInfos)
+                                foreach (var imageInfo in mainWindow.AnnotatedResult.ViewModel.ImageInfos)
                                 {
                                     runindex++;
                                     // Each image is run through the model by path and the returned
                                     // points are turned into outlines for that image; the counter
                                     // was incremented first, so the message reads 1/N after the
                                     // first image.
-                                    var Points=mainWindow.Means.MenuViewModel.Run(image1.ImagePath);
-                                    KeyDownIncident.AItoPoint(image1,Points);
+                                    var points=mainWindow.Means.MenuViewModel.Run(imageInfo.ImagePath);
+                                    KeyDownIncident.AItoPoint(imageInfo,points);
                                     // An image with a record is redrawn from it when shown, so the
                                     // record is rebuilt from its drawings as 保存 builds it.
-                                    if (image1.JsonPara.imageData != null)
-                                        image1.JsonPara.imageData = Tools.SetJson(new ImageData(), image1);
+                                    if (imageInfo.JsonPara.imageData != null)
+                                        imageInfo.JsonPara.imageData = Tools.SetJson(new ImageData(), imageInfo);
                                     Application.Current.Dispatcher.Invoke(() => {
-                                        Loading.UpdateMessage(loading, "智能标注中....." + runindex + "/" + cout);
+                                        Loading.UpdateMessage(loading, "智能标注中....." + runindex + "/" + count);
                                     });
 
                                 }
@@ -236,9 +236,8 @@ namespace LabelImge.incident
                         VistaFolderBrowserDialog vistaFolderBrowserDialog = new VistaFolderBrowserDialog();
                         if (vistaFolderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            var SelectedPath = vistaFolderBrowserDialog.SelectedPath;
                             // Cancelling the dialog creates no project.
-                            AI_WindowsViewMode.CreateAiProject(SelectedPath);
+                            AI_WindowsViewMode.CreateAiProject(vistaFolderBrowserDialog.SelectedPath);
                         }
                     }
                     break;
@@ -301,12 +300,13 @@ namespace LabelImge.incident
         }
         /// <summary>
         /// Rebuilds every image's polygon drawings from its saved objects, colours them by label
-        /// and shows image 0. It also stores the view model in MeanIconIncident.temp and subscribes
-        /// each polygon's Verify event to the handler there.
+        /// and shows image 0. It also stores the view model in
+        /// MeanIconIncident.annotatedResultViewModel and subscribes each polygon's Verify event to
+        /// the handler there.
         /// </summary>
         public static void ChangeAnnotatedResult(AnnotatedResultViewModel annotatedResultViewModel, CvControl cvControl)
         {
-            MeanIconIncident.temp = annotatedResultViewModel;
+            MeanIconIncident.annotatedResultViewModel = annotatedResultViewModel;
             Dictionary<string, System.Drawing.Color> keyValuePairs = new Dictionary<string, System.Drawing.Color>();
             foreach (var v in annotatedResultViewModel.ImageInfos)
             {
@@ -316,10 +316,10 @@ namespace LabelImge.incident
                 // throw.
                 if (keyValuePairs.Count == 0)
                 {
-                    foreach (var temp in labels)
+                    foreach (var label in labels)
                     {
-                        var color = System.Drawing.Color.FromArgb(temp.Color.Color.A, temp.Color.Color.R, temp.Color.Color.G, temp.Color.Color.B);
-                        keyValuePairs.Add(temp.Name, color);
+                        var color = System.Drawing.Color.FromArgb(label.Color.Color.A, label.Color.Color.R, label.Color.Color.G, label.Color.Color.B);
+                        keyValuePairs.Add(label.Name, color);
                     }
                 }
 
@@ -331,39 +331,39 @@ namespace LabelImge.incident
                     // already have.
                     v.cvDraws.Clear();
                     v.LabelName.Clear();
-                    foreach (var q in objects)
+                    foreach (var objectInfo in objects)
                     {
-                        List<CvPoint> _points = new List<CvPoint>();
-                        foreach (var s in q.segmentation)
+                        List<CvPoint> points = new List<CvPoint>();
+                        foreach (var point in objectInfo.segmentation)
                         {
                             // Only points with exactly two coordinates are kept; any other entry
                             // is dropped.
-                            if (s.Count == 2)
+                            if (point.Count == 2)
                             {
-                                double x = s[0];
-                                double y = s[1];
-                                _points.Add(new CvPoint(x, y));
+                                double x = point[0];
+                                double y = point[1];
+                                points.Add(new CvPoint(x, y));
                             }
                         }
-                        CvDrawObj.CvDrawPolygon circle = new CvDrawObj.CvDrawPolygon(_points);
+                        CvDrawObj.CvDrawPolygon polygon = new CvDrawObj.CvDrawPolygon(points);
                         // Unknown categories are drawn black and recorded as __background__;
                         // either way LabelName gets one entry per polygon and stays parallel to
                         // cvDraws.
-                        if (keyValuePairs.TryGetValue(q.category, out var color))
+                        if (keyValuePairs.TryGetValue(objectInfo.category, out var color))
                         {
-                            circle.ChangeColor(color);
-                            v.LabelName.Add(q.category);
+                            polygon.ChangeColor(color);
+                            v.LabelName.Add(objectInfo.category);
                         }
                         else
                         {
-                            circle.ChangeColor(System.Drawing.Color.Black);
+                            polygon.ChangeColor(System.Drawing.Color.Black);
                             v.LabelName.Add("__background__");
                         }
 
                         // The id is the polygon's position in cvDraws, 0 for the first.
-                        circle.Changeid(v.cvDraws.Count());
-                        circle.Verify += MeanIconIncident.CvDrawPolygon_Verify;
-                        v.cvDraws.Add(circle);
+                        polygon.Changeid(v.cvDraws.Count());
+                        polygon.Verify += MeanIconIncident.CvDrawPolygon_Verify;
+                        v.cvDraws.Add(polygon);
                     }
                 }
             }
@@ -378,7 +378,7 @@ namespace LabelImge.incident
         public static void TextoJson(string txtpath)
         {
             string str=System.IO.File.ReadAllText(txtpath);
-            string[] temp= str.Split(' ');
+            string[] values= str.Split(' ');
         }
         /// <summary>
         /// Writes one line per outline: the label's position in the label list, then each point as
@@ -395,19 +395,19 @@ namespace LabelImge.incident
                 string str = "";
                 int width = jsonPara.imageData.info.width;
                 int height = jsonPara.imageData.info.height;
-                Dictionary<string, int> dic = new Dictionary<string, int>();
+                Dictionary<string, int> classIndexes = new Dictionary<string, int>();
                 // Class numbers are list positions; a duplicate label name would make Add throw.
                 for (int i = 0; i < jsonPara.Labels.Label.Count; i++)
                 {
-                    dic.Add(jsonPara.Labels.Label[i].Name, i);
+                    classIndexes.Add(jsonPara.Labels.Label[i].Name, i);
                 }
-                foreach (var temp in objects)
+                foreach (var objectInfo in objects)
                 {
                     // Objects whose category is not in the label list are left out of the file.
-                    if (dic.TryGetValue(temp.category, out var property))
+                    if (classIndexes.TryGetValue(objectInfo.category, out var classIndex))
                     {
-                        str += property + " ";
-                        foreach (var point in temp.segmentation)
+                        str += classIndex + " ";
+                        foreach (var point in objectInfo.segmentation)
                         {
                             // Dividing the double coordinate by the int size gives a fraction,
                             // between 0 and 1 for points inside the image.

@@ -21,7 +21,7 @@ public ChangeClassWindow changeClassWindow;
 /// <summary>
 /// Last double-clicked tag, reused when the change-class dialog confirms.
 /// </summary>
-public TagInfo temp;
+public TagInfo editedTag;
         public AnnotatedResult()
         {
             InitializeComponent();
@@ -35,9 +35,9 @@ public TagInfo temp;
             {
                 if (dataGridRow.Item is TagInfo tag)
                 {   
-                    string aa = functionalAnnotatedResultCategory.双击标签.ToString();
-   temp= tag; 
-                    MouseDoubleClick?.Invoke(this, new ModelEventArgs(aa, temp));
+                    string message = functionalAnnotatedResultCategory.双击标签.ToString();
+   editedTag= tag; 
+                    MouseDoubleClick?.Invoke(this, new ModelEventArgs(message, editedTag));
                 }
             }
         }
@@ -47,8 +47,8 @@ public TagInfo temp;
         public void ChangeClassWindowViewModel_makeSure(object sender, ModelEventArgs e)
         {  
             changeClassWindow.Close();
-            string aa = functionalAnnotatedResultCategory.更改标签.ToString();
-            MouseDoubleClick?.Invoke(this, new ModelEventArgs(aa, temp));
+            string message = functionalAnnotatedResultCategory.更改标签.ToString();
+            MouseDoubleClick?.Invoke(this, new ModelEventArgs(message, editedTag));
         }
 
     }
