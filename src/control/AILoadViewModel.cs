@@ -151,11 +151,6 @@ namespace LabelImge.control
                     // dropped.
                     grayMat.FindContours(out OpenCvSharp.Point[][] contours, out HierarchyIndex[] hierarchy, RetrievalModes.External, ContourApproximationModes.ApproxSimple);
 
-
-                   
-                    // This image is allocated but never drawn on or returned.
-                    Mat drawing = Mat.Zeros(aiMat.Size(), MatType.CV_8UC3);
-
                     foreach (var contour in contours)
                     {
                         // Contours with two points or fewer cannot form a polygon, so they are
@@ -176,12 +171,11 @@ namespace LabelImge.control
                         { cvPoints.Add(item); }
                         // Index is the class value i, starting at 1, and not the contour's
                         // position in the list.
-                        AiPoint aiPoint1 = new AiPoint() {CvPoints = cvPoints, Index = i };
-                        aiPoints.Add(aiPoint1);
+                        AiPoint aiPoint = new AiPoint() {CvPoints = cvPoints, Index = i };
+                        aiPoints.Add(aiPoint);
 
                     }
                     grayMat.Dispose();
-                    drawing.Dispose();
                 }
                 // The points are copied out, so the images of this run are released.
                 mat.Dispose();
@@ -303,7 +297,7 @@ namespace LabelImge.control
                 {
                     byte* bitmapPtr = (byte*)bitmapData.Scan0;
 
-                    if ((MatType)matType == MatType.CV_8UC1)
+                    if (matType == MatType.CV_8UC1)
                     {
                         // 单通道灰度图像处理
                         for (int y = 0; y < bitmap.Height; y++)
@@ -317,7 +311,7 @@ namespace LabelImge.control
                             }
                         }
                     }
-                    else if ((MatType)matType == MatType.CV_8UC3)
+                    else if (matType == MatType.CV_8UC3)
                     {
                         // 多通道彩色图像处理
                         for (int y = 0; y < bitmap.Height; y++)

@@ -105,31 +105,31 @@ namespace LabelImge.control
                             // wins.
                             File.Copy(item.ImagePath, newImgPath,true);
                             // 保存json
-                            string jsonPara = JsonConvert.SerializeObject(item.JsonPara.imageData, Newtonsoft.Json.Formatting.Indented);
+                            string json = JsonConvert.SerializeObject(item.JsonPara.imageData, Newtonsoft.Json.Formatting.Indented);
                             var newJsonPath = Path.Combine(Path.Combine(markPath, "images"), Path.GetFileNameWithoutExtension(item.ImagePath))+".json";
-                            var labelJsonPath = Path.Combine(Path.Combine(markPath, "labels"), Path.GetFileNameWithoutExtension(item.ImagePath)) + ".txt";
+                            var labelTextPath = Path.Combine(Path.Combine(markPath, "labels"), Path.GetFileNameWithoutExtension(item.ImagePath)) + ".txt";
                             // 将 JSON 字符串写入文件
-                            File.WriteAllText(newJsonPath, jsonPara);
+                            File.WriteAllText(newJsonPath, json);
                             // The label .txt has the same base name as the image, which is how the
                             // trainer pairs them.
-                            File.WriteAllText(labelJsonPath, JsonToText(item.JsonPara));
+                            File.WriteAllText(labelTextPath, JsonToText(item.JsonPara));
 
                         }
                     }
 
 
                     // 获得模型文件夹路径并移除
-                    string modelPath2 = markPath +"\\runs\\segment\\train";
+                    string trainPath = markPath +"\\runs\\segment\\train";
                     // Clearing the old train folder keeps the new run writing to
                     // runs/segment/train, which TransLate reads weights from.
-                    if (Directory.Exists(modelPath2))
+                    if (Directory.Exists(trainPath))
                     {
-                        Directory.Delete(modelPath2, true);
+                        Directory.Delete(trainPath, true);
                     }
 
                     // Switching to the drive letter first is needed because cmd's cd does not
                     // change drive.
-                    string drivePath = Path.GetPathRoot(modelPath2).TrimEnd('\\');
+                    string drivePath = Path.GetPathRoot(trainPath).TrimEnd('\\');
                     // The spaces before "=" in imgsz and batch are passed to the command exactly
                     // as written.
                     string command = drivePath + " && cd \"" + markPath + "\" && activate yolo && yolo segment train data=config.yaml model=yolov8n-seg.pt epochs=" + TrainEpochs.ToString() + " imgsz =" + ImageSize.ToString() + " batch =" + TrainBatch.ToString();
@@ -151,38 +151,38 @@ namespace LabelImge.control
             {
 
                 List<ObjectInfo> listObjectInfo = jsonPara.imageData.objects;
-                string textStatic = "";
+                string text = "";
                 int width = jsonPara.imageData.info.width;
                 int height = jsonPara.imageData.info.height;
               
                 // 遍历目标列表
-                Dictionary<string, int> cleaning = new Dictionary<string, int>();
+                Dictionary<string, int> classIds = new Dictionary<string, int>();
                 // Class id here is the zero-based position in Labels.Label. Duplicate names throw
                 // in Dictionary.Add.
                 for (int j = 0; j < jsonPara.Labels.Label.Count; j++)
-                { cleaning.Add(jsonPara.Labels.Label[j].Name, j); }
+                { classIds.Add(jsonPara.Labels.Label[j].Name, j); }
 
                 foreach (ObjectInfo item in listObjectInfo)
                 {
-                    int p1;
+                    int classId;
                     // Objects whose category is not in the label list are left out of the output.
-                    if (cleaning.TryGetValue(item.category, out p1))
+                    if (classIds.TryGetValue(item.category, out classId))
                     {
-                        textStatic +=  p1 + " ";
+                        text +=  classId + " ";
                         foreach (var points in item.segmentation)
                         {
                             // Coordinates are divided by the image width or height to give 0–1
                             // values. With an integer element type this becomes integer division.
-                            textStatic+= points[0] / width + " ";
-                            textStatic+= points[1] / height + " ";
+                            text+= points[0] / width + " ";
+                            text+= points[1] / height + " ";
                         }
-                        textStatic = textStatic.TrimEnd() + Environment.NewLine;
+                        text = text.TrimEnd() + Environment.NewLine;
                         
                     }  
                }
 
 
-                return textStatic;
+                return text;
             }
             else { return ""; }
         }
@@ -216,10 +216,10 @@ namespace LabelImge.control
                 string parentPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ststem");
                 string yolo11PtPath = Path.Combine(parentPath, "yolo11n.pt");
                 string yolov8PtPath = Path.Combine(parentPath, "yolov8n.pt");
-                string yolov8PtPath2 = Path.Combine(parentPath, "yolov8n-seg.pt");
+                string yolov8SegPtPath = Path.Combine(parentPath, "yolov8n-seg.pt");
                 File.Copy(yolo11PtPath, Path.Combine(path, "yolo11n.pt"), true);
                 File.Copy(yolov8PtPath, Path.Combine(path, "yolov8n.pt"), true);
-                File.Copy(yolov8PtPath2, Path.Combine(path, "yolov8n-seg.pt"), true);
+                File.Copy(yolov8SegPtPath, Path.Combine(path, "yolov8n-seg.pt"), true);
             }
             catch (Exception ex)
             {
@@ -267,13 +267,13 @@ namespace LabelImge.control
             Process process = new Process();
             process.StartInfo = startInfo;
             process.Start();
-            List<string> aIInfor = new List<string>();
+            List<string> outputLines = new List<string>();
             // Standard output is read to the end before WaitForExit, so a full pipe cannot stall
             // the child process. The collected lines are not returned.
             while (!process.StandardOutput.EndOfStream)
             {
                 string line = process.StandardOutput.ReadLine();
-                aIInfor.Add(line);
+                outputLines.Add(line);
             }
             process.WaitForExit();
             process.Dispose();

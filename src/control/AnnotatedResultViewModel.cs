@@ -121,12 +121,12 @@ namespace LabelImge.control
             }
             if (SeletedImageInfo != null)
             {
-                foreach (var _CvDrawObj in SeletedImageInfo.cvDraws)
+                foreach (var cvDrawObj in SeletedImageInfo.cvDraws)
                 {
 
                     // The cast assumes every draw object is a polygon; any other type gives null
                     // and the next call throws.
-                    OpenCvSharp.CvDrawObj.CvDrawPolygon item = _CvDrawObj as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                    OpenCvSharp.CvDrawObj.CvDrawPolygon item = cvDrawObj as OpenCvSharp.CvDrawObj.CvDrawPolygon;
                     item.Set_disp(IsDisp);
                 }
                 ChangeDraw();
@@ -234,14 +234,14 @@ namespace LabelImge.control
                 // Counts positions in cvDraws so the label at the same position in LabelName can
                 // be removed; the two lists must stay the same length and order.
                 int index = 0;
-                foreach (var _CvDrawObj in SeletedImageInfo.cvDraws)
+                foreach (var cvDrawObj in SeletedImageInfo.cvDraws)
                 {
-                    OpenCvSharp.CvDrawObj.CvDrawPolygon item = _CvDrawObj as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                    OpenCvSharp.CvDrawObj.CvDrawPolygon item = cvDrawObj as OpenCvSharp.CvDrawObj.CvDrawPolygon;
                     if (item.ID == SelectedTagInfo.cvPolygonsIndex)
                     {
                         // Safe only because of the break right after it; removing from a
                         // collection and then continuing the loop would throw.
-                        SeletedImageInfo.cvDraws.Remove(_CvDrawObj);
+                        SeletedImageInfo.cvDraws.Remove(cvDrawObj);
                         SeletedImageInfo.LabelName.RemoveAt(index);
                         break;
                     }
@@ -359,24 +359,22 @@ namespace LabelImge.control
                 // others; SeletedImageInfo must not be null when a tag is selected.
                 if (SelectedTagInfo != null)
                 {
-                    int id = 0;
                     foreach (var item in SeletedImageInfo.cvDraws)
                     {
-                        OpenCvSharp.CvDrawObj.CvDrawPolygon Poly = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                        OpenCvSharp.CvDrawObj.CvDrawPolygon polygon = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
                         if (!SetArry)
                         {
-                            if (Poly.ID == SelectedTagInfo.cvPolygonsIndex)
+                            if (polygon.ID == SelectedTagInfo.cvPolygonsIndex)
                             {
-                                Poly.SetLight(true);
-                                Poly.Set_isSelect(true);
+                                polygon.SetLight(true);
+                                polygon.Set_isSelect(true);
                             }
                             else
                             {
-                                Poly.SetLight(false);
-                                Poly.Set_isSelect(false);
+                                polygon.SetLight(false);
+                                polygon.Set_isSelect(false);
                             }
                         }
-                        id++;
                     }
                     var message = functionalAnnotatedResultCategory.选中标签.ToString();
                     AnnotatedResultExecuted?.Invoke(this, new ModelEventArgs(message));
@@ -482,16 +480,16 @@ namespace LabelImge.control
             int i =0;
             foreach (var item in SeletedImageInfo.cvDraws)
             {
-                OpenCvSharp.CvDrawObj.CvDrawPolygon Poly = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
-                Poly.Changeid(i);
-                var color =ConvertDrawingColorToMediaColor(Poly.DrawColor);
+                OpenCvSharp.CvDrawObj.CvDrawPolygon polygon = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                polygon.Changeid(i);
+                var color =ConvertDrawingColorToMediaColor(polygon.DrawColor);
                 System.Windows.Media.Brush labelBackground = new SolidColorBrush(color);
 
                 AddTagInfo(
                   new TagInfo()
                   {
-                      IsSelected =Poly.IsDisp,
-                      cvPolygonsIndex = Poly.ID,
+                      IsSelected =polygon.IsDisp,
+                      cvPolygonsIndex = polygon.ID,
                       LabelBackground = labelBackground,
                       Description = SeletedImageInfo.LabelName[i]
                   });
@@ -512,11 +510,11 @@ namespace LabelImge.control
             switch (e.Message)
             {
                 case "显示":
-                    TagInfo Poly = sender as TagInfo;
+                    TagInfo tagInfo = sender as TagInfo;
                     // Uses the polygon ID as an index into cvDraws; ChangeDraw keeps IDs equal to
                     // list positions.
-                    OpenCvSharp.CvDrawObj.CvDrawPolygon item1= SeletedImageInfo.cvDraws[Poly.cvPolygonsIndex] as OpenCvSharp.CvDrawObj.CvDrawPolygon;
-                    item1.Set_disp(Poly.IsSelected);
+                    OpenCvSharp.CvDrawObj.CvDrawPolygon polygon= SeletedImageInfo.cvDraws[tagInfo.cvPolygonsIndex] as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                    polygon.Set_disp(tagInfo.IsSelected);
                     var message = functionalAnnotatedResultCategory.显示标签.ToString();
                     AnnotatedResultExecuted?.Invoke(this, new ModelEventArgs(message));
                     break;
@@ -538,9 +536,9 @@ namespace LabelImge.control
             if (cvDraws == null) return true;
             foreach (var item in cvDraws)
             {
-                OpenCvSharp.CvDrawObj.CvDrawPolygon item1 = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                OpenCvSharp.CvDrawObj.CvDrawPolygon polygon = item as OpenCvSharp.CvDrawObj.CvDrawPolygon;
                 // Any single polygon still taking points blocks edits and navigation.
-                if (item1.IsBuildingPoints) return true;
+                if (polygon.IsBuildingPoints) return true;
             }
             return false;
         }

@@ -84,8 +84,8 @@ namespace LabelImge.control
             {
                 if (index >= 0 && index < cvDraws.Count)
                 {
-                    OpenCvSharp.CvDrawObj.CvDrawPolygon poly1 = cvDraws[index] as OpenCvSharp.CvDrawObj.CvDrawPolygon;
-                    poly1?.Set_disp(_disp);
+                    OpenCvSharp.CvDrawObj.CvDrawPolygon poly = cvDraws[index] as OpenCvSharp.CvDrawObj.CvDrawPolygon;
+                    poly?.Set_disp(_disp);
                 }
             }
             return cvDraws;

@@ -17,8 +17,7 @@ namespace LabelImge.control
             // each time.
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.绘制多边形;
-                var message = cat.ToString();
+                var message = functionalCategory.绘制多边形.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
                                
 
@@ -28,8 +27,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.上一张图片;
-                var message = cat.ToString();
+                var message = functionalCategory.上一张图片.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -39,8 +37,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.下一张图片;
-                var message = cat.ToString();
+                var message = functionalCategory.下一张图片.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -49,8 +46,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.回退;
-                var message = cat.ToString();
+                var message = functionalCategory.回退.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -59,8 +55,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.标注完成;
-                var message = cat.ToString();
+                var message = functionalCategory.标注完成.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -69,8 +64,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.标注取消;
-                var message = cat.ToString();
+                var message = functionalCategory.标注取消.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -83,8 +77,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.编辑多边形;
-                var message = cat.ToString();
+                var message = functionalCategory.编辑多边形.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -93,8 +86,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.删除多边形;
-                var message = cat.ToString();
+                var message = functionalCategory.删除多边形.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
 
@@ -104,8 +96,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.保存;
-                var message = cat.ToString();
+                var message = functionalCategory.保存.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -114,8 +105,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.放大;
-                var message = cat.ToString();
+                var message = functionalCategory.放大.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -124,8 +114,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.缩小;
-                var message = cat.ToString();
+                var message = functionalCategory.缩小.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -134,8 +123,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.适应窗口;
-                var message = cat.ToString();
+                var message = functionalCategory.适应窗口.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });
@@ -147,8 +135,7 @@ namespace LabelImge.control
         {
             get => new RelayCommand(() =>
             {
-                var cat = functionalCategory.显示隐藏;
-                var message = cat.ToString();
+                var message = functionalCategory.显示隐藏.ToString();
                 DrawExecuted?.Invoke(this, new ModelEventArgs(message));
 
             });

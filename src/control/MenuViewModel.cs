@@ -49,16 +49,16 @@ namespace LabelImge.control
             {
                 // The message is raised before the dialog opens, so subscribers react before the
                 // user changes any settings.
-                SetWindow SetWindow = new SetWindow();
+                SetWindow setWindow = new SetWindow();
                 var message = functionalMenuCategory.设置.ToString();
                 MenuExecuted?.Invoke(this, new ModelEventArgs(message));
-                SetWindow.DataContext = setWindowsViewModel;
+                setWindow.DataContext = setWindowsViewModel;
                 // The handler is removed when the window has closed, so only this window reacts.
-                EventHandler close = (s, e) => SetWindow.Close();
+                EventHandler close = (s, e) => setWindow.Close();
                 setWindowsViewModel.RequestClose += close; // 订阅RequestClose事件
-                SetWindow.Topmost = true;
+                setWindow.Topmost = true;
                 // ShowDialog blocks until the window closes.
-                SetWindow.ShowDialog();
+                setWindow.ShowDialog();
                 setWindowsViewModel.RequestClose -= close;
 
             });
@@ -148,8 +148,8 @@ namespace LabelImge.control
             get => new RelayCommand(() =>
             {
                 // Opened modally with no DataContext set here.
-                AI_Window aI_ = new AI_Window();
-                aI_.ShowDialog();
+                AI_Window aiWindow = new AI_Window();
+                aiWindow.ShowDialog();
     
 
             });
@@ -172,15 +172,12 @@ namespace LabelImge.control
         }
 
         /// <summary>
-        /// Runs the AI model on the image at the given path and returns the points it found; the
-        /// empty list created first is replaced by the result.
+        /// Runs the AI model on the image at the given path and returns the points it found.
         /// </summary>
         public List<AiPoint> Run(string MatPath)
         {
       
-            List<AiPoint> aiPoints = new List<AiPoint>();
-            aiPoints= aILoadViewModel.Run(MatPath);
-            return aiPoints;
+            return aILoadViewModel.Run(MatPath);
         }
         #endregion
     }
