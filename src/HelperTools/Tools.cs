@@ -98,10 +98,10 @@ namespace LabelImge.HelperTools
             temp.info.height = height;
             return temp;
         }
-        static ImageData SetDeep(ImageData imageData, LabelImge.control.ImageInfo Info)
+        static ImageData SetDepth(ImageData imageData, LabelImge.control.ImageInfo Info)
         {
             var temp = imageData;
-            int deep = 0;
+            int depth = 0;
             if (temp == null)
                 temp = new ImageData();
             if (temp.info == null)
@@ -112,9 +112,9 @@ namespace LabelImge.HelperTools
                 // Depth is bytes per pixel, step over width; a 3-channel 8-bit image gives 3, and
                 // a file that can't be read gives 0, as its width and height do.
                 using (var image = Cv2.ImRead(Info.ImagePath, ImreadModes.Unchanged))
-                    deep = image.Empty() ? 0 : (int)(image.Step()) / image.Width;
+                    depth = image.Empty() ? 0 : (int)(image.Step()) / image.Width;
             }
-            temp.info.depth = deep;
+            temp.info.depth = depth;
             return temp;
         }
         static ImageData Setnote(ImageData imageData, string note = "")
@@ -156,7 +156,7 @@ namespace LabelImge.HelperTools
                             // Box corners and points are rounded to two decimals, and bbox stores
                             // Box.X1, Y1, X2, Y2 in that order. Group is 1-based, so the first
                             // drawing gets group 1.
-                            var Info1 = new ObjectInfo()
+                            var objectInfo = new ObjectInfo()
                             {
                                 area = cvDraw.Area,
                                 category = Info.LabelName[i],
@@ -180,9 +180,9 @@ namespace LabelImge.HelperTools
                                     Math.Round(point.X,2),
                                     Math.Round(point.Y,2),
                                 };
-                                Info1.segmentation.Add(doubles);
+                                objectInfo.segmentation.Add(doubles);
                             }
-                            temp.objects.Add(Info1);
+                            temp.objects.Add(objectInfo);
                         }
                     }
 
@@ -202,7 +202,7 @@ namespace LabelImge.HelperTools
             temp = Setname(temp, Info);
             temp = Setwidth(temp, Info);
             temp = Setheight(temp, Info);
-            temp = SetDeep(temp, Info);
+            temp = SetDepth(temp, Info);
             temp = Setnote(temp);
             temp = Setobjects(temp, Info);
             return temp;
