@@ -53,10 +53,14 @@ namespace LabelImge.incident
 
                 case "回退":
                     // Like key W: drops the last point of the polygon being built.
-                    if (mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo != null && IsDraw(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws, out selectIndex))
+                    if (mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo != null)
                     {
-                        (mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws[selectIndex] as CvDrawPolygon).ReturnBackPoint();
-                        cvControl.Invalidate();
+                        if (IsDraw(mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws, out selectIndex))//检查是否已经绘制过
+                        {
+                            CvDrawPolygon cvDrawPolygon = mainWindow.AnnotatedResult.ViewModel.SeletedImageInfo.cvDraws[selectIndex] as CvDrawPolygon;
+                            cvDrawPolygon.ReturnBackPoint();
+                            cvControl.Invalidate();
+                        }
                     }
                     break;
 
